@@ -52,7 +52,7 @@ namespace TORVOTEC.DAL
         {
             // Fast path without the lock; a result cached here is returned even if it was not
             // successful.
-            if (Result.TryGetValue(ClassUniqueId, out DatabaseResult<T>? result))
+            if (Result.TryGetValue(ClassUniqueId, out DatabaseResult<T> result))
             {
                 return result;
             }
@@ -90,7 +90,7 @@ namespace TORVOTEC.DAL
         /// <inheritdoc cref="IApiBase.GetItems"/>
         protected async Task<DatabaseResults<T>> GetItemsInternal()
         {
-            if (Results.TryGetValue(ClassUniqueId, out DatabaseResults<T>? results))
+            if (Results.TryGetValue(ClassUniqueId, out DatabaseResults<T> results))
             {
                 return results;
             }
