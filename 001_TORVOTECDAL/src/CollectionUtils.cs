@@ -33,6 +33,19 @@ public sealed class CollectionUtils
     private List<AssetCollection> CollectionList { get; set; } = new List<AssetCollection>();
 
     /// <summary>
+    /// collection utility
+    /// </summary>
+    /// <param name="logger"></param>
+    /// <param name="blobStorageService">storage for the user defined collections</param>
+    /// <param name="memberUtils">holds the member id</param>
+    public CollectionUtils(ILogger<CollectionUtils> logger, BlobStorageService blobStorageService, MemberUtils memberUtils)
+    {
+        _logger = logger;
+        _blobStorageService = blobStorageService;
+        _memberUtils = memberUtils;
+    }
+
+    /// <summary>
     /// create a new collection
     /// </summary>
     /// <param name="collectionName"></param>

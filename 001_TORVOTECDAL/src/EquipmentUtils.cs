@@ -105,7 +105,8 @@ namespace TORVOTEC.DAL
 
         /// <summary>
         /// Searches only the global cache. Returns null when the machine is not cached or the pak
-        /// data deserializes to null.
+        /// data deserializes to null. Without a signed-in member there is no pak data, and the
+        /// record comes with none.
         /// </summary>
         public async Task<Tuple<MachinePakData, FMachineDataCPP>?> GetMachinePakData(int machineId)
         {
@@ -114,6 +115,10 @@ namespace TORVOTEC.DAL
             {
                 var request = new GetEquipmentPak { MachinePakId = machinePakData.MachinePakId };
                 var equipmentPakString = await _apiEquipmentData.GetEquipmentData(request);
+                if (string.IsNullOrEmpty(equipmentPakString))
+                {
+                    return new Tuple<MachinePakData, FMachineDataCPP>(machinePakData, null!);
+                }
                 var equipmentPakData = JsonSerializer.Deserialize<FMachineDataCPP>(equipmentPakString);
                 if (equipmentPakData != null)
                 {
