@@ -6,6 +6,7 @@ using Azure.Core.Pipeline;
 using Bunit;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
 using Radzen;
 using StandIns;
 using TORVOTEC.DAL;
@@ -93,14 +94,17 @@ public static class TestApp
         services.AddHttpClient<ApiRalbevelClient>();
         services.AddTransient<BlobStorageService>();
         services.AddSingleton<BreadcrumbUtils>();
-        services.AddSingleton<BrowserUtils>();
+        // The window reports its size, as its resize callback does.
+        services.AddSingleton(provider =>
+        {
+            var browserUtils = new BrowserUtils(provider.GetRequiredService<IJSRuntime>());
+            browserUtils.OnBrowserDimensionsChanged(width, 1000);
+            return browserUtils;
+        });
         services.AddSingleton<CollectionUtils>();
         services.AddSingleton<EquipmentUtils>();
         services.AddSingleton<MemberUtils>();
         services.AddSingleton<ToastUtils>();
-
-        // The window reports its size, as the resize callback does.
-        context.Services.GetRequiredService<BrowserUtils>().OnBrowserDimensionsChanged(width, 1000);
         return context;
     }
 }
