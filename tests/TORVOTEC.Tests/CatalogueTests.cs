@@ -5,13 +5,13 @@ using Radzen.Blazor;
 using TORVOTEC.DAL;
 using TORVOTEC.WEB.Pages._1_List;
 using TORVOTEC.WEB.Pages._2_Detail;
+using static TORVOTEC.Tests.TestApp;
 
 namespace TORVOTEC.Tests;
 
 /// <summary>Jobs 1 to 7: the catalogue pages against the library backend stand-in.</summary>
 public class CatalogueTests
 {
-    static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     /// <summary>The home page at the given query, as a tile or the search sets it.</summary>
     static IRenderedComponent<EquipmentList> Home(BunitContext context, string query)

@@ -6,21 +6,20 @@ using TORVOTEC.DAL;
 using TORVOTEC.WEB.Pages._1_List;
 using TORVOTEC.WEB.Pages._2_Detail;
 using TORVOTEC.WEB.Pages._4_Collections;
+using static TORVOTEC.Tests.TestApp;
 
 namespace TORVOTEC.Tests;
 
 /// <summary>Jobs 9 and 10 and the collection rules, against the storage stand-in.</summary>
 public class CollectionTests
 {
-    static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-    static readonly Guid MemberId = Guid.Parse("0b7c1f3e-8d2a-4c55-9a61-2f4e6d8b1a90");
 
     /// <summary>The member's collections as stored, once the stored copy holds an asset or not.</summary>
     static string Stored(BunitContext context, int equipmentId, bool holds)
     {
         var storage = context.Services.GetRequiredService<BlobStorageService>();
         var json = string.Empty;
-        Assert.True(SpinWait.SpinUntil(() => (json = storage.ReadJson(MemberId).Result).Contains($"{{\"E\":{equipmentId}}}") == holds, Wait));
+        Assert.True(SpinWait.SpinUntil(() => (json = storage.ReadJson(Guid.Parse(MemberId)).Result).Contains($"{{\"E\":{equipmentId}}}") == holds, Wait));
         return json;
     }
 

@@ -1,13 +1,13 @@
 using Bunit;
 using TORVOTEC.WEB.Components;
 using TORVOTEC.WEB.Pages._4_Collections;
+using static TORVOTEC.Tests.TestApp;
 
 namespace TORVOTEC.Tests;
 
 /// <summary>Job 11: "Send to Ralbevel" against the desktop client stand-in.</summary>
 public class RalbevelTests
 {
-    static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     [Fact]
     public async Task SendToRalbevelSendsOnlyThePaksTheDesktopLacksOrHoldsWithAnotherHash()

@@ -9,14 +9,13 @@ using Microsoft.Extensions.DependencyInjection;
 using TORVOTEC.DAL;
 using TORVOTEC.WEB;
 using TORVOTEC.WEB.Pages._2_Detail;
+using static TORVOTEC.Tests.TestApp;
 
 namespace TORVOTEC.Tests;
 
 /// <summary>Job 8 and the rules of BaseAuthorize, against the sign-in and backend stand-ins.</summary>
 public class SignInTests
 {
-    const string MemberId = "0b7c1f3e-8d2a-4c55-9a61-2f4e6d8b1a90";
-
     [Fact]
     public void VisitorOfTheLibraryIsSentToSignInAndBack()
     {
@@ -74,7 +73,7 @@ public class SignInTests
         using var context = TestApp.Create(await TestApp.SignIn());
         var page = context.Render<EquipmentDetail>(p => p.Add(x => x.MachineId, 6));
 
-        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".MachinePakSpecs ul")), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".MachinePakSpecs ul")), Wait);
         Assert.Contains("Acme Lathe-106, built for daily work in the shop.", page.Find(".MachinePakSpecs").TextContent);
         Assert.Equal(["Dimensions", "Documents"], page.FindAll(".MachinePakSpecs a.btn").Select(x => x.TextContent));
         Assert.Equal(["Height", "Width", "Datasheet"], page.FindAll(".MachinePakSpecs li li b").Select(x => x.TextContent));

@@ -24,6 +24,12 @@ public static class TestApp
 {
     const int HttpsPort = 17443, DesktopPort = 11443, ClosedPort = 11444;
 
+    /// <summary>The stand-in data's member, who signs in.</summary>
+    public const string MemberId = "0b7c1f3e-8d2a-4c55-9a61-2f4e6d8b1a90";
+
+    /// <summary>How long a test waits for the app to load and render.</summary>
+    public static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
     static readonly Lazy<WebApplication> StandIn = new(() =>
     {
         var app = StandIns.StandIn.Build(HttpsPort, DesktopPort);
