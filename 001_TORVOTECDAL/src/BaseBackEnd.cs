@@ -33,8 +33,8 @@ public class BaseBackEnd<T>(
                 {
                     await using var stream = await response.Content.ReadAsStreamAsync();
 
-                    // A body of JSON null is returned as a default struct rather than the failure
-                    // value.
+                    // A body of JSON null cannot become the struct: it throws, and the failure value
+                    // below is returned.
                     return await JsonSerializer.DeserializeAsync<DatabaseResult<T>>(stream);
                 }
             }

@@ -50,9 +50,8 @@ namespace TORVOTEC.DAL
         /// <inheritdoc cref="IApiBase.GetItem"/>
         protected async Task<DatabaseResult<T>> GetItemInternal()
         {
-            // Fast path without the lock; a result cached here is returned even if it was not
-            // successful.
-            if (Result.TryGetValue(ClassUniqueId, out DatabaseResult<T> result))
+            // Fast path without the lock; only a successful result is kept in the cache.
+            if (Result.TryGetValue(ClassUniqueId, out DatabaseResult<T> result) && result.Successfull)
             {
                 return result;
             }
@@ -71,9 +70,8 @@ namespace TORVOTEC.DAL
                 if (!Result.TryGetValue(ClassUniqueId, out result) || !result.Successfull)
                 {
                     result = await GetResultFromBackend();
-                    // TryAdd does not overwrite, so a failed result already stored stays in place
-                    // and the fresh result is only returned to this caller.
-                    Result.TryAdd(ClassUniqueId, result);
+                    // Overwrites a failed result stored earlier.
+                    Result[ClassUniqueId] = result;
                 }
             }
             finally

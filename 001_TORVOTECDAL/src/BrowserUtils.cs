@@ -24,6 +24,15 @@ public sealed class BrowserUtils
     /// </summary>
     private event Func<object, float, Task>? IntersectionObserverTriggered;
     /// <summary>
+    /// For each registered handler, the handler attached to the event: it passes on only the
+    /// callbacks of the selector it was registered for.
+    /// </summary>
+    private readonly Dictionary<Func<object, float, Task>, Func<object, float, Task>> IntersectionObserverHandlers = new();
+    /// <summary>
+    /// The one reference to this instance that JavaScript calls back on.
+    /// </summary>
+    private DotNetObjectReference<BrowserUtils>? _reference = null;
+    /// <summary>
     /// Last breakpoint reported, starting at 1; BreakPointChanged only fires when a new value
     /// differs from it.
     /// </summary>
@@ -126,11 +135,12 @@ public sealed class BrowserUtils
     /// the callback from the register IntersectionObserver
     /// </summary>
     /// <param name="threshold"></param>
+    /// <param name="selector">the selector of the observed element</param>
     [JSInvokable]
-    public void OnIntersectionObserverTriggered(float threshold)
+    public void OnIntersectionObserverTriggered(float threshold, string selector)
     {
         // The Task returned by the handlers is neither awaited nor observed.
-        IntersectionObserverTriggered?.Invoke(this, threshold);
+        IntersectionObserverTriggered?.Invoke(selector, threshold);
     }
 
     /// <summary>
@@ -142,11 +152,12 @@ public sealed class BrowserUtils
     {
         if (_jsRuntime != null)
         {
-            // Handlers add up across calls, and every registration creates a new object reference
-            // passed to JavaScript.
-            IntersectionObserverTriggered += eventHandler;
+            // Handlers add up across calls, each called for its own selector only, and every
+            // registration passes the same object reference to JavaScript.
+            IntersectionObserverHandlers[eventHandler] = (sender, threshold) => Equals(sender, selector) ? eventHandler(this, threshold) : Task.CompletedTask;
+            IntersectionObserverTriggered += IntersectionObserverHandlers[eventHandler];
 
-            await _jsRuntime.InvokeVoidAsync("registerIntersectionObserver", DotNetObjectReference.Create(this), selector);
+            await _jsRuntime.InvokeVoidAsync("registerIntersectionObserver", _reference ??= DotNetObjectReference.Create(this), selector);
         }
     }
 
@@ -157,7 +168,10 @@ public sealed class BrowserUtils
     public void UnRegisterIntersectionObserver(Func<object, float, Task> eventHandler)
     {
         // Only detaches the .NET handler; the JavaScript observer is left registered.
-        IntersectionObserverTriggered -= eventHandler;
+        if (IntersectionObserverHandlers.Remove(eventHandler, out var handler))
+        {
+            IntersectionObserverTriggered -= handler;
+        }
     }
 
     /// <summary>

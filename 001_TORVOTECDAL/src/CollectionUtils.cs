@@ -59,7 +59,7 @@ public sealed class CollectionUtils
         }
         var newCollection = new AssetCollection(collectionName, new List<EquipmentModel>(), false);
         // A change in the collection saves the whole list to storage.
-        newCollection.OnChange += async () => { await NotifyStateChanged(); };
+        newCollection.OnChange += SaveOnChange;
         CollectionList.Add(newCollection);
         await NotifyStateChanged();
     }
@@ -152,11 +152,15 @@ public sealed class CollectionUtils
                     if (string.IsNullOrEmpty(content))
                     {
                         // When the member has no stored collections, the anonymous member's
-                        // collections are adopted once and then forgotten.
+                        // collections are adopted once, saved under the member, and then forgotten.
                         MemberData memberAnonymous = await _memberUtils.GetMemberAnonymous(false);
                         if (memberAnonymous.MemberId != Guid.Empty)
                         {
                             content = await _blobStorageService.ReadJson(memberAnonymous.MemberId);
+                            if (!string.IsNullOrEmpty(content))
+                            {
+                                await _blobStorageService.WriteJson(member.MemberId, content);
+                            }
                             await _memberUtils.ForgetMemberAnonymous();
                         }
                     }
@@ -178,13 +182,14 @@ public sealed class CollectionUtils
                             assetCollection.IsPrimary = false;
                         }
                         primaryCollectionFound = primaryCollectionFound || assetCollection.IsPrimary;
-                        assetCollection.OnChange += async () => { await NotifyStateChanged(); };
+                        assetCollection.OnChange += SaveOnChange;
                     }
                     // if there is no primary, then the first collection becomes the primary.
                     if ((!primaryCollectionFound) && (CollectionList.Count > 0))
                     {
                         CollectionList.First().IsPrimary = true;
                     }
+                    IsLoaded = true;
                 }
             }
             catch (Exception ex)
@@ -193,9 +198,8 @@ public sealed class CollectionUtils
             }
             finally
             {
-                // Set even when loading fails, so no retry happens and the list stays empty. The
-                // flag and the lock are static, so they are shared by every instance.
-                IsLoaded = true;
+                // IsLoaded is set only when loading succeeds, so a failed load is tried again. The
+                // lock is static, so it is shared by every instance.
                 HardtLock.Release();
             }
         }
@@ -222,9 +226,8 @@ public sealed class CollectionUtils
         bytes[0] = (byte)(bytes[0] + CollectionList.IndexOf(assetCollection));
         string s = Encoding.UTF32.GetString(bytes);
         string emoji = HttpUtility.UrlEncode(s);
-        // The collection name goes into the URL without encoding; only the emoji part is
-        // URL-encoded.
-        return $"https://fakeimg.pl/200x200/A3A9B2/FFFFFF?retina=1&text={assetCollection.GetName()} {emoji}&font_size=16&font=museo";
+        // The collection name and the emoji are URL-encoded.
+        return $"https://fakeimg.pl/200x200/A3A9B2/FFFFFF?retina=1&text={HttpUtility.UrlEncode(assetCollection.GetName())} {emoji}&font_size=16&font=museo";
     }
 
     /// <summary>
@@ -233,9 +236,7 @@ public sealed class CollectionUtils
     /// <param name="assetCollection"></param>
     public async Task RemoveCollection(AssetCollection assetCollection)
     {
-        // This lambda is a new delegate, so it does not match the one attached earlier and the
-        // handler is not removed.
-        assetCollection.OnChange -= async () => { await NotifyStateChanged(); };
+        assetCollection.OnChange -= SaveOnChange;
         CollectionList.Remove(assetCollection);
         await NotifyStateChanged();
     }
@@ -251,6 +252,14 @@ public sealed class CollectionUtils
             aCollection.IsPrimary = false;
         }
         assetCollection.IsPrimary = true;
+        await NotifyStateChanged();
+    }
+
+    /// <summary>
+    /// Attached to each collection's OnChange, and detached by the same method when it is removed.
+    /// </summary>
+    private async void SaveOnChange()
+    {
         await NotifyStateChanged();
     }
 
@@ -288,5 +297,5 @@ public sealed class CollectionUtils
     /// singleton locks
     /// </summary>
     private static readonly SemaphoreSlim HardtLock = new SemaphoreSlim(1);
-    private static bool IsLoaded = false;
+    private bool IsLoaded = false;
 }

@@ -186,7 +186,7 @@ namespace TORVOTEC.DAL
                         break;
                     case LibrarySource.Instance:
                         equipments = (await _apiEquipmentsInstance.GetItems()).Items;
-                        _apiEquipmentsGlobal.ClearCache();
+                        _apiEquipmentsInstance.ClearCache();
                         break;
                     // An unhandled source is still cached, as an empty sequence.
                     default:

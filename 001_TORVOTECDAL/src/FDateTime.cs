@@ -49,8 +49,9 @@ public class FDateTime
         public override FDateTime Read(ref Utf8JsonReader reader, System.Type typeToConvert, JsonSerializerOptions options)
         {
             // A null token becomes an empty string, which DateTime.Parse rejects with a
-            // FormatException.
-            return new FDateTime(System.DateTime.Parse(reader.GetString() ?? string.Empty));
+            // FormatException. The text is UTC, as ToString writes it.
+            return new FDateTime(System.DateTime.Parse(reader.GetString() ?? string.Empty, System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal));
         }
     }
 }

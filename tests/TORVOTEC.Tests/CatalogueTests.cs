@@ -62,7 +62,7 @@ public class CatalogueTests
         Assert.Empty(page.FindAll("#IndustryFilter"));
 
         Assert.True(SpinWait.SpinUntil(() => context.JSInterop.Invocations["registerIntersectionObserver"].Any(), Wait));
-        context.Services.GetRequiredService<BrowserUtils>().OnIntersectionObserverTriggered(1);
+        context.Services.GetRequiredService<BrowserUtils>().OnIntersectionObserverTriggered(1, "#scrollTrigger");
         page.WaitForAssertion(() => Assert.Equal(20, page.FindAll(".MachinePakDataDisplay").Count), Wait);
     }
 

@@ -2,6 +2,7 @@ using AngleSharp.Dom;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
 using TORVOTEC.DAL;
 using TORVOTEC.WEB.Pages._1_List;
 using TORVOTEC.WEB.Pages._2_Detail;
@@ -103,6 +104,45 @@ public class CollectionTests
         var collections = await context.Services.GetRequiredService<CollectionUtils>().ListCollection();
 
         Assert.Equal([true, false], collections.Select(x => x.IsPrimary));
+    }
+
+    [Fact]
+    public async Task ACollectionListThatFailedToLoadIsLoadedNextTime()
+    {
+        var anonymousId = Guid.NewGuid();
+        using var context = TestApp.Create();
+        var anonMemberId = context.JSInterop.Setup<string>("localStorage.getItem", "anonMemberId").SetException(new JSException("localStorage is not available."));
+        Assert.True(await context.Services.GetRequiredService<BlobStorageService>().WriteJson(anonymousId, "[{\"N\":\"a\",\"L\":[{\"E\":3}],\"P\":true}]"));
+        var collections = context.Services.GetRequiredService<CollectionUtils>();
+        Assert.Empty(await collections.ListCollection());
+
+        anonMemberId.SetResult(anonymousId.ToString());
+
+        Assert.Equal([3], (await collections.ListCollection()).Single().GetEquipmentIds());
+    }
+
+    [Fact]
+    public async Task AMemberWithoutCollectionsKeepsTheAnonymousOnes()
+    {
+        var anonymousId = Guid.NewGuid();
+        using var context = TestApp.Create(await TestApp.SignIn());
+        context.JSInterop.Setup<string>("localStorage.getItem", "anonMemberId").SetResult(anonymousId.ToString());
+        var storage = context.Services.GetRequiredService<BlobStorageService>();
+        var own = await storage.ReadJson(Guid.Parse(MemberId));
+        try
+        {
+            Assert.True(await storage.WriteJson(Guid.Parse(MemberId), ""));
+            Assert.True(await storage.WriteJson(anonymousId, "[{\"N\":\"Visitor\",\"L\":[{\"E\":30}],\"P\":true}]"));
+
+            var collections = await context.Services.GetRequiredService<CollectionUtils>().ListCollection();
+
+            Assert.Equal("Visitor", collections.Single().GetName());
+            Assert.Contains("{\"E\":30}", await storage.ReadJson(Guid.Parse(MemberId)));
+        }
+        finally
+        {
+            await storage.WriteJson(Guid.Parse(MemberId), own);
+        }
     }
 
     [Fact]

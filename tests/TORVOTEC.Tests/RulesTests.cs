@@ -1,3 +1,5 @@
+using System.Text.Json;
+using Bunit;
 using TORVOTEC.DAL;
 
 namespace TORVOTEC.Tests;
@@ -29,6 +31,37 @@ public class RulesTests
 
         Assert.Equal(breakpoint, await browserUtils.GetBreakpoint());
         Assert.Equal(columns, await browserUtils.GetColumns());
+    }
+
+    [Fact]
+    public async Task AnIntersectionReachesOnlyTheHandlerOfItsSelector()
+    {
+        var browserUtils = new BrowserUtils(new BunitJSInterop { Mode = JSRuntimeMode.Loose }.JSRuntime);
+        var reached = new List<string>();
+        await browserUtils.RegisterIntersectionObserver("#a", (_, _) => { reached.Add("#a"); return Task.CompletedTask; });
+        await browserUtils.RegisterIntersectionObserver("#b", (_, _) => { reached.Add("#b"); return Task.CompletedTask; });
+
+        browserUtils.OnIntersectionObserverTriggered(1, "#b");
+
+        Assert.Equal(["#b"], reached);
+    }
+
+    [Fact]
+    public void ATimestampReadBackIsWrittenTheSameOffUtc()
+    {
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Europe/Paris");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            const string written = "\"2024-04-03T10:00:00.000\"";
+            Assert.Equal(written, JsonSerializer.Serialize(JsonSerializer.Deserialize<FDateTime>(written)));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     [Fact]

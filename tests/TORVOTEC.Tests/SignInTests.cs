@@ -68,6 +68,20 @@ public class SignInTests
     }
 
     [Fact]
+    public async Task AMemberTheBackendRefusedIsFetchedAgain()
+    {
+        var unsigned = Unsigned($"{{\"sub\":\"{MemberId}\",\"exp\":{DateTimeOffset.UtcNow.AddMinutes(5).ToUnixTimeSeconds()}}}");
+        using (var refused = TestApp.Create(unsigned))
+        {
+            refused.Services.GetRequiredService<ApiMemberData>().ClearCache();
+            Assert.Equal(Guid.Empty, (await refused.Services.GetRequiredService<MemberUtils>().GetMember()).MemberId);
+        }
+
+        using var context = TestApp.Create(await TestApp.SignIn());
+        Assert.Equal(Guid.Parse(MemberId), (await context.Services.GetRequiredService<MemberUtils>().GetMember()).MemberId);
+    }
+
+    [Fact]
     public async Task SignedInMemberSeesTheSpecsOnTheDetailPage()
     {
         using var context = TestApp.Create(await TestApp.SignIn());

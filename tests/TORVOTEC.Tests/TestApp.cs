@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using Azure.Core;
 using Azure.Core.Pipeline;
 using Bunit;
@@ -69,8 +68,6 @@ public static class TestApp
     /// <param name="width">The browser window's width.</param>
     public static BunitContext Create(string? idToken = null, bool desktop = true, int width = 1400)
     {
-        // CollectionUtils loads once per page load; each context is a new page load.
-        typeof(CollectionUtils).GetField("IsLoaded", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, false);
         ClientOptions.Default.Transport = new HttpClientTransport(Handler(desktop));
         ClientOptions.Default.Retry.MaxRetries = 0;
 
