@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Reflection;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
@@ -47,6 +49,10 @@ public class CatalogueTests
 
         page.WaitForAssertion(() => Assert.Equal(6, page.FindAll("#CategoryFilter .pastille").Count), Wait);
         Assert.Contains("display:none", page.Find("#CategoryFilter button").GetAttribute("style"));
+
+        // Each later render sets the tiles' parameters again.
+        page.Render();
+        Assert.Equal(6, page.FindAll("#CategoryFilter .pastille").Count);
     }
 
     [Fact]
@@ -64,6 +70,40 @@ public class CatalogueTests
         Assert.True(SpinWait.SpinUntil(() => context.JSInterop.Invocations["registerIntersectionObserver"].Any(), Wait));
         context.Services.GetRequiredService<BrowserUtils>().OnIntersectionObserverTriggered(1, "#scrollTrigger");
         page.WaitForAssertion(() => Assert.Equal(20, page.FindAll(".MachinePakDataDisplay").Count), Wait);
+    }
+
+    [Fact]
+    public void AFilterChosenWhileThePageAwaitsTheAssetsIsApplied()
+    {
+        // A page load that has not fetched the assets yet; their request waits for the gate.
+        ((IDictionary)typeof(EquipmentUtils).GetField("DictionaryCache", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
+        var fetching = new TaskCompletionSource();
+        var gate = new TaskCompletionSource();
+        using var context = TestApp.Create();
+        context.Services.ConfigureHttpClientDefaults(client => client.AddHttpMessageHandler(() => new Held(fetching, gate.Task)));
+        context.Services.GetRequiredService<ApiEquipmentsGlobal>().ClearCache();
+        var page = context.Render<EquipmentList>();
+        Assert.True(fetching.Task.Wait(Wait));
+
+        context.Services.GetRequiredService<NavigationManager>().NavigateTo("/?IndustryFilter=Mining");
+        Thread.Sleep(300);
+        gate.SetResult();
+
+        page.WaitForAssertion(() => Assert.Equal(15, page.FindAll(".MachinePakDataDisplay").Count), Wait);
+    }
+
+    /// <summary>Holds the request for the assets until the gate opens.</summary>
+    sealed class Held(TaskCompletionSource fetching, Task gate) : DelegatingHandler
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            if (request.RequestUri!.AbsolutePath.EndsWith("getEquipmentsForGlobal"))
+            {
+                fetching.TrySetResult();
+                await gate;
+            }
+            return await base.SendAsync(request, cancellationToken);
+        }
     }
 
     [Fact]
@@ -164,6 +204,11 @@ public class CatalogueTests
         page.Find(".searchFormInput").Change("lathe");
         page.WaitForAssertion(() => Assert.Equal(3, page.FindAll(".rz-data-row").Count), Wait);
         Assert.Contains("Displayed assets: 3 of 23", page.Find("tfoot").TextContent);
+
+        // The size column sorts by the size in bytes: 1518, 45000030 and 2300000006 bytes.
+        page.FindAll("th").First(x => x.TextContent.Contains("Size")).QuerySelector(".rz-sortable-column, .rz-column-title")!.Click();
+        page.WaitForAssertion(() => Assert.Equal(["Acme Lathe-118", "Acme Lathe-130", "Acme Lathe-106"],
+            page.FindAll(".rz-data-row").Select(x => x.QuerySelectorAll("td")[1].TextContent.Trim())), Wait);
     }
 
     [Fact]

@@ -73,7 +73,7 @@ namespace TORVOTEC.WEB.Abstract
             {
                 // A last page up to half again the grid size is shown whole, e.g. 3 columns and 2
                 // rows give 6 slots, so 9 records or fewer are all taken.
-                if (Records > 0 && Records > Take && Records <= (Columns * Rows * 1.5))
+                if (Records > 0 && Records <= (Columns * Rows * 1.5))
                 {
                     Take = Records;
                 }

@@ -19,9 +19,8 @@ namespace TORVOTEC.WEB.Components
         {
             get
             {
-                // Filter is inserted unescaped before path encoding, so reserved query characters
-                // in it such as '&' or '=' are not escaped.
-                return HttpUtility.UrlPathEncode($"{NavigationManager.BaseUri}?{QueryString}={Filter}");
+                // Filter is escaped as a query value, so characters such as '&' or '=' stay in it.
+                return HttpUtility.UrlPathEncode($"{NavigationManager.BaseUri}?{QueryString}={HttpUtility.UrlEncode(Filter)}");
             }
         }
 

@@ -48,11 +48,16 @@ namespace TORVOTEC.WEB.Components
         }
 
         /// <summary>
-        /// Runs from an event, so it is async void and cannot be awaited; a later ShowToast does
-        /// not cancel an earlier delay, which can hide the newer message early.
+        /// Counts the toasts shown, so a delay hides its own toast only, not a newer one.
+        /// </summary>
+        int ShownCount { get; set; }
+
+        /// <summary>
+        /// Runs from an event, so it is async void and cannot be awaited.
         /// </summary>
         async void ShowToast(string message, string type, int dismissAfter)
         {
+            var shown = ++ShownCount;
             MessageContent = message;
             MessageType = type;
             DisplayStatus = MessageStatus.Shown;
@@ -65,7 +70,10 @@ namespace TORVOTEC.WEB.Components
             if (dismissAfter > 0 && dismissAfter < 2147483) //Don't set too high, will overflow milliseconds
             {
                 await Task.Delay(dismissAfter * 1000);
-                HideMessage();
+                if (shown == ShownCount)
+                {
+                    HideMessage();
+                }
             }
         }
 

@@ -52,9 +52,10 @@ public class EquipmentList : ComponentBase, IDisposable
     private bool PageFilteringCompleted { get; set; } = false;
     /// <summary>
     /// Guards ApplyFiltering. A call that arrives while a run is awaiting data skips the filtering
-    /// block.
+    /// block and sets PageFilteringRerun, so the run filters again once it is done.
     /// </summary>
     private bool PageFilteringLock { get; set; } = false;
+    private bool PageFilteringRerun { get; set; } = false;
     private bool EnableAsides { get; set; } = false;
     private ManufacturerData? ManufacturerBannerData = null;
 
@@ -584,11 +585,19 @@ public class EquipmentList : ComponentBase, IDisposable
                 EquipmentTake = 0;
             }
 
+            // Only the run that holds the lock releases it.
+            PageFilteringLock = false;
+            SpinnerVisibility = false;
+            if (PageFilteringRerun)
+            {
+                PageFilteringRerun = false;
+                await ApplyFiltering();
+            }
         }
-
-        // Reset even when the filtering block was skipped.
-        PageFilteringLock = false;
-        SpinnerVisibility = false;
+        else
+        {
+            PageFilteringRerun = true;
+        }
     }
 
     #endregion Event Callback Methods

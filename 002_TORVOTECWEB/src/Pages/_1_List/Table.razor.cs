@@ -115,9 +115,8 @@ namespace TORVOTEC.WEB.Pages._1_List
 			columns.CloseComponent();
 
 			columns.OpenComponent<RadzenDataGridColumn<MachinePakData>>(15);
-			// This name is not a MachinePakData member, so the cell text comes from Template.
-			// Sorting on this column therefore does not line up with the size that is displayed.
-			columns.AddComponentParameter(16, "Property", "Download size");
+			// The cell text comes from Template; sorting and filtering use the size in bytes.
+			columns.AddComponentParameter(16, "Property", "MachinePakSize");
 			columns.AddComponentParameter(17, "Title", "Size");
 			columns.AddComponentParameter(18, "TextAlign", TextAlign.Right);
 			columns.AddAttribute(19, "Template", (RenderFragment<MachinePakData>)(asset => cell =>

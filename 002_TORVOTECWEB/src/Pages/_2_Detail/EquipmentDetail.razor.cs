@@ -1,3 +1,4 @@
+using Ganss.Xss;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -242,7 +243,7 @@ namespace TORVOTEC.WEB.Pages._2_Detail
                                         specColumn.AddMarkupContent(99, ":\r\n");
                                         if (entry.Type.Name == "Hyperlink")
                                         {
-                                            specColumn.AddContent(100, (MarkupString)entry.Value);
+                                            specColumn.AddContent(100, (MarkupString)new HtmlSanitizer().Sanitize(entry.Value));
                                         }
                                         else
                                         {
