@@ -27,6 +27,10 @@ namespace TORVOTEC.WEB.Pages._2_Detail
         private string Gap { get; set; } = "1rem";
         private MachinePakData? EquipmentData { get; set; }
         private FMachineDataCPP? EquipmentSpec { get; set; }
+        /// <summary>
+        /// One sanitizer for every render, with its default rules.
+        /// </summary>
+        private static readonly HtmlSanitizer Sanitizer = new();
         [Parameter]
         public int MachineId { get; set; }
 
@@ -243,7 +247,7 @@ namespace TORVOTEC.WEB.Pages._2_Detail
                                         specColumn.AddMarkupContent(99, ":\r\n");
                                         if (entry.Type.Name == "Hyperlink")
                                         {
-                                            specColumn.AddContent(100, (MarkupString)new HtmlSanitizer().Sanitize(entry.Value));
+                                            specColumn.AddContent(100, (MarkupString)Sanitizer.Sanitize(entry.Value));
                                         }
                                         else
                                         {
