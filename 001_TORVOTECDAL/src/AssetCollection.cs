@@ -75,7 +75,7 @@ namespace TORVOTEC.DAL
         internal void AddAsset(MachinePakData machinePak)
         {
             // Entries are unique by EquipmentId. A duplicate is skipped silently.
-            var model = new DAL.EquipmentModel(machinePak.MachineId);
+            var model = new EquipmentModel(machinePak.MachineId);
             if (!EquipmentList.Any(x => x.EquipmentId == model.EquipmentId))
             {
                 EquipmentList.Add(model);
@@ -94,7 +94,7 @@ namespace TORVOTEC.DAL
             var notify = false;
             foreach (var machinePak in machinePaks)
             {
-                var model = new DAL.EquipmentModel(machinePak.MachineId);
+                var model = new EquipmentModel(machinePak.MachineId);
                 if (!EquipmentList.Any(x => x.EquipmentId == model.EquipmentId))
                 {
                     notify = true;

@@ -166,7 +166,7 @@ public sealed class CollectionUtils
                     }
                     if (!string.IsNullOrEmpty(content))
                     {
-                        List<AssetCollection>? clist = JsonSerializer.Deserialize<List<AssetCollection>>(content, (JsonSerializerOptions?)null);
+                        List<AssetCollection>? clist = JsonSerializer.Deserialize<List<AssetCollection>>(content);
                         if (clist != null)
                         {
                             CollectionList = clist;

@@ -75,7 +75,7 @@ namespace TORVOTEC.DAL
             // The splice below requires MachineDataArray to be the last property written, as an
             // empty array, with no indentation. Cutting three characters then drops the trailing
             // "[]}", and equipmentData takes its place.
-            string header = JsonSerializer.Serialize(new FRalbevelDireqSyncCPP { CollectionName = "Default", TotalMachines = 0, MachineDataArray = Array.Empty<FMachineDataCPP>() }, (JsonSerializerOptions?)null);
+            string header = JsonSerializer.Serialize(new FRalbevelDireqSyncCPP { CollectionName = "Default", TotalMachines = 0, MachineDataArray = Array.Empty<FMachineDataCPP>() });
             // The result is
             // {"CollectionName":"Default","TotalMachines":0,"MachineDataArray":<equipmentData>},
             // so equipmentData must itself be a JSON value such as an array. TotalMachines stays
@@ -94,7 +94,7 @@ namespace TORVOTEC.DAL
             try
             {
                 var equipmentPakString = await _apiRalbevelClient.GetAssetList();
-                return JsonSerializer.Deserialize<FRalbevelDireqMachinePakInventoryCPP>(equipmentPakString, (JsonSerializerOptions?)null);
+                return JsonSerializer.Deserialize<FRalbevelDireqMachinePakInventoryCPP>(equipmentPakString);
             }
             catch (Exception ex)
             {

@@ -5,7 +5,7 @@ namespace TORVOTEC.WEB.Components
     public partial class SpinnerEndOfPage : ComponentBase
     {
         [Parameter]
-        public bool Visibility { get; set; } = new();
+        public bool Visibility { get; set; } = false;
 
         /// <summary>
         /// Uses visibility rather than display so the scroll trigger keeps its layout space while

@@ -140,9 +140,9 @@ public class EquipmentList : ComponentBase, IDisposable
         builder.AddAttribute(23, "ChildContent", (RenderFragment)(row =>
         {
             row.OpenComponent<RadzenColumn>(24);
-            row.AddComponentParameter(25, "Size", (int?)12);
-            row.AddComponentParameter(26, "SizeSM", (int?)4);
-            row.AddComponentParameter(27, "OffsetSM", (int?)0);
+            row.AddComponentParameter(25, "Size", 12);
+            row.AddComponentParameter(26, "SizeSM", 4);
+            row.AddComponentParameter(27, "OffsetSM", 0);
             row.AddAttribute(28, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<RadzenBreadCrumb>(29);
@@ -181,9 +181,9 @@ public class EquipmentList : ComponentBase, IDisposable
             row.CloseComponent();
 
             row.OpenComponent<RadzenColumn>(47);
-            row.AddComponentParameter(48, "Size", (int?)12);
-            row.AddComponentParameter(49, "SizeSM", (int?)4);
-            row.AddComponentParameter(50, "OffsetSM", (int?)0);
+            row.AddComponentParameter(48, "Size", 12);
+            row.AddComponentParameter(49, "SizeSM", 4);
+            row.AddComponentParameter(50, "OffsetSM", 0);
             row.AddAttribute(51, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<SearchBarSimple>(52);
@@ -226,8 +226,7 @@ public class EquipmentList : ComponentBase, IDisposable
             builder.OpenComponent<BreadcrumbSelector>(112);
             builder.AddComponentParameter(113, "class", "unselectable");
             builder.AddComponentParameter(114, "QueryString", nameof(ManufacturerFilter));
-            // Cast to the base type so the selector accepts every data list through one parameter.
-            builder.AddComponentParameter(115, "DataList", (IEnumerable<BaseData>)ManufacturerDataList);
+            builder.AddComponentParameter(115, "DataList", ManufacturerDataList);
             builder.AddComponentParameter(116, "Filter", ManufacturerFilter);
             builder.AddComponentParameter(117, "Title", "Manufacturers");
             builder.AddComponentParameter(118, "ShowText", false);
@@ -242,7 +241,7 @@ public class EquipmentList : ComponentBase, IDisposable
             builder.OpenComponent<BreadcrumbSelector>(123);
             builder.AddComponentParameter(124, "class", "unselectable");
             builder.AddComponentParameter(125, "QueryString", nameof(IndustryFilter));
-            builder.AddComponentParameter(126, "DataList", (IEnumerable<BaseData>)IndustryDataList);
+            builder.AddComponentParameter(126, "DataList", IndustryDataList);
             builder.AddComponentParameter(127, "Filter", IndustryFilter);
             builder.AddComponentParameter(128, "Title", "Industries");
             builder.AddComponentParameter(129, "ShowText", true);
@@ -253,7 +252,7 @@ public class EquipmentList : ComponentBase, IDisposable
             builder.OpenComponent<BreadcrumbSelector>(132);
             builder.AddComponentParameter(133, "class", "unselectable");
             builder.AddComponentParameter(134, "QueryString", nameof(CategoryFilter));
-            builder.AddComponentParameter(135, "DataList", (IEnumerable<BaseData>)CategoryDataList);
+            builder.AddComponentParameter(135, "DataList", CategoryDataList);
             builder.AddComponentParameter(136, "Filter", CategoryFilter);
             builder.AddComponentParameter(137, "Title", "Categories");
             builder.AddComponentParameter(138, "ShowText", true);

@@ -153,7 +153,7 @@ namespace TORVOTEC.WEB.Pages._1_List
                 // builder code inside a loop, because each pass emits the same structure.
                 builder.AddComponentParameter(46, "class", "unselectable");
                 builder.AddComponentParameter(47, "QueryString", "ManufacturerFilter");
-                builder.AddComponentParameter(48, "DataList", (IEnumerable<BaseData>)entries);
+                builder.AddComponentParameter(48, "DataList", entries);
                 builder.AddComponentParameter(49, "ShowText", false);
                 builder.AddComponentParameter(50, "Shadow", true);
                 builder.AddComponentParameter(51, "HoverAnimation", BreadcrumbSelector.AnimationType.ScaleCard);
@@ -179,9 +179,9 @@ namespace TORVOTEC.WEB.Pages._1_List
         private void BuildToolbarRow(RenderTreeBuilder row)
         {
             row.OpenComponent<RadzenColumn>(0);
-            row.AddComponentParameter(1, "Size", (int?)12);
-            row.AddComponentParameter(2, "SizeSM", (int?)4);
-            row.AddComponentParameter(3, "OffsetSM", (int?)0);
+            row.AddComponentParameter(1, "Size", 12);
+            row.AddComponentParameter(2, "SizeSM", 4);
+            row.AddComponentParameter(3, "OffsetSM", 0);
             row.AddAttribute(4, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<RadzenBreadCrumb>(5);
@@ -202,9 +202,9 @@ namespace TORVOTEC.WEB.Pages._1_List
             row.CloseComponent();
 
             row.OpenComponent<RadzenColumn>(13);
-            row.AddComponentParameter(14, "Size", (int?)12);
-            row.AddComponentParameter(15, "SizeSM", (int?)4);
-            row.AddComponentParameter(16, "OffsetSM", (int?)0);
+            row.AddComponentParameter(14, "Size", 12);
+            row.AddComponentParameter(15, "SizeSM", 4);
+            row.AddComponentParameter(16, "OffsetSM", 0);
             row.AddAttribute(17, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<SearchBarSimple>(18);

@@ -43,10 +43,7 @@ namespace TORVOTEC.WEB.Pages._1_List
 
 			// Only assets whose primary category equals 496 are kept. The Where is deferred, so it
 			// runs again on each enumeration, including the footer counts.
-			rawAssets =machineDataList.Where((MachinePakData x) =>
-			{
-				return x.CategoryPrimary == 496;
-			});
+			rawAssets = machineDataList.Where(x => x.CategoryPrimary == 496);
 			
 		}
 

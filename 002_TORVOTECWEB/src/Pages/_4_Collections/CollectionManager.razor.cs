@@ -210,7 +210,7 @@ public partial class CollectionManager : ComponentBase
         }
         else
         {
-            ToastUtils.ShowError($"No new assets available to send.", 3);
+            ToastUtils.ShowError("No new assets available to send.", 3);
         }
 
         // Clean UI
