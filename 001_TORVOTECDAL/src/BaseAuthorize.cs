@@ -164,9 +164,7 @@ public class BaseAuthorize
                 var wasmOidcTokenSetting = await _jsRuntime.InvokeAsync<string>("sessionStorage.getItem", cachedAuthorityAndClientIdKey);
 
                 // An empty entry is treated as not signed in instead of being deserialised.
-                var result = string.IsNullOrEmpty(wasmOidcTokenSetting) ? null : JsonSerializer.Deserialize<UserOidc>(wasmOidcTokenSetting);
-
-                return result;
+                return string.IsNullOrEmpty(wasmOidcTokenSetting) ? null : JsonSerializer.Deserialize<UserOidc>(wasmOidcTokenSetting);
             }
         }
 

@@ -120,10 +120,9 @@ public sealed class BrowserUtils
         Dimension.Width = jsBrowserWidth;
         Dimension.Height = jsBrowserHeight;
 
-        Task<int> t = GetBreakpoint();
         // Dimension is already set here, so GetBreakpoint has completed synchronously and blocking
         // on it does not wait on JavaScript.
-        var newBreakpoint = t.GetAwaiter().GetResult();
+        var newBreakpoint = GetBreakpoint().GetAwaiter().GetResult();
         if (newBreakpoint != breakpoint)
         {
             breakpoint = newBreakpoint;

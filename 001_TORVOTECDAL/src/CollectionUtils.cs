@@ -224,8 +224,7 @@ public sealed class CollectionUtils
         // Shifts the lowest code point byte by the collection's position, giving each collection a
         // different emoji; an index of -1 shifts it down by one.
         bytes[0] = (byte)(bytes[0] + CollectionList.IndexOf(assetCollection));
-        string s = Encoding.UTF32.GetString(bytes);
-        string emoji = HttpUtility.UrlEncode(s);
+        string emoji = HttpUtility.UrlEncode(Encoding.UTF32.GetString(bytes));
         // The collection name and the emoji are URL-encoded.
         return $"https://fakeimg.pl/200x200/A3A9B2/FFFFFF?retina=1&text={HttpUtility.UrlEncode(assetCollection.GetName())} {emoji}&font_size=16&font=museo";
     }

@@ -30,9 +30,7 @@ public class FDateTime
     {
         var utcTime = InternalDateTime.ToUniversalTime();
 
-        var result = utcTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fff");
-
-        return result;
+        return utcTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fff");
     }
 
     private class FDateTimeConverter :

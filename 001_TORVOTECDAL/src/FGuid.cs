@@ -38,9 +38,7 @@ public class FGuid
         {
             // A null token becomes an empty string, which the Guid constructor rejects with a
             // FormatException.
-            var read = reader.GetString() ?? string.Empty;
-
-            return new FGuid(new Guid(read));
+            return new FGuid(new Guid(reader.GetString() ?? string.Empty));
         }
     }
 }
