@@ -15,7 +15,7 @@ public class ApiRalbevelClient
         _httpClient = httpClient;
         // Overwrites the base address of the injected client, so that client must not be shared
         // with backend callers.
-        _httpClient.BaseAddress = new Uri("http://localhost:1443/");
+        _httpClient.BaseAddress = new Uri(StaticValues.RalbevelClientApiUrl);
     }
 
     internal async Task<string> GetAssetList()

@@ -48,7 +48,7 @@ internal class Program
             // Set after the Bind call, so these values override any Authority or ClientId read
             // from the "Auth0" section.
             options.ProviderOptions.Authority = "https://auth.tenant.example";
-            options.ProviderOptions.ClientId = "YOUR_AUTH0_CLIENT_ID";
+            options.ProviderOptions.ClientId = StaticValues.Auth0_ClientId;
 
             // Names the API the access token is requested for.
             options.ProviderOptions.AdditionalProviderParameters.Add("audience", "https://admin.app.example/api");
