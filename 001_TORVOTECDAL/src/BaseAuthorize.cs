@@ -146,13 +146,13 @@ public class BaseAuthorize
         // The AuthenticationService.js is storing settings via sessionStorage.setItem
         var wasmAuthSettingKey = "Microsoft.AspNetCore.Components.WebAssembly.Authentication.CachedAuthSettings";
         // Now read the saved settings from the session storage via sessionStorage.getItem
-        var wasmAssemblySettings = await _jsRuntime.InvokeAsync<string>("sessionStorage.getItem", wasmAuthSettingKey);
+        var wasmAuthSettings = await _jsRuntime.InvokeAsync<string>("sessionStorage.getItem", wasmAuthSettingKey);
 
         // If the settings object is not null
-        if (wasmAssemblySettings != null)
+        if (wasmAuthSettings != null)
         {
             // Deserialize it into a object
-            var cachedAuthSettingsObj = JsonSerializer.Deserialize<CachedAuthSettings>(wasmAssemblySettings);
+            var cachedAuthSettingsObj = JsonSerializer.Deserialize<CachedAuthSettings>(wasmAuthSettings);
 
             // If the deserialization is successful
             if (cachedAuthSettingsObj != null)

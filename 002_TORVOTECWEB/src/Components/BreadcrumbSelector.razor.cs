@@ -77,13 +77,13 @@ namespace TORVOTEC.WEB.Components
         private string GetUrl(BaseData baseData)
         {
             // Add page param:
-            Dictionary<string, object?> testDic = new()
+            Dictionary<string, object?> queryParameters = new()
             {
                 { QueryString, baseData.UniqueName }
             };
             // Always targets the site root, so the filter replaces the current path and any
             // existing query, e.g. "/?category=lathes".
-            return NavigationManager.GetUriWithQueryParameters("/", testDic);
+            return NavigationManager.GetUriWithQueryParameters("/", queryParameters);
         }
 
         private string GetClass()

@@ -32,8 +32,8 @@ namespace TORVOTEC.WEB.Components
                 .OrderBy(x => x.Name)
                 );
 
-            var inductries = await BreadcrumbUtils.GetIndustries();
-            SearchableList.AddRange(inductries
+            var industries = await BreadcrumbUtils.GetIndustries();
+            SearchableList.AddRange(industries
                 .DistinctBy(x => x.Name)
                 .Select(x => new SearchableData(x, "Inductry"))
                 .OrderBy(x => x.Name)

@@ -28,12 +28,12 @@ namespace TORVOTEC.WEB.Pages._1_List
 
         protected override async Task OnInitializedAsync()
         {
-            foreach (var individualObject in await BreadcrumbUtils.GetManufacturers())
+            foreach (var manufacturer in await BreadcrumbUtils.GetManufacturers())
             {
                 // Takes the first character and upper-cases it, so "acme" and "Acme" land in the
                 // same group. An empty Name makes Substring(0, 1) throw, and a null Name throws
                 // before that.
-                string firstLetter = individualObject.Name.Substring(0, 1).ToUpper();
+                string firstLetter = manufacturer.Name.Substring(0, 1).ToUpper();
 
                 // Grouping relies on the keys being compared as exact strings, so each distinct
                 // upper-cased first character gets exactly one list. Entries keep the order the
@@ -41,12 +41,12 @@ namespace TORVOTEC.WEB.Pages._1_List
                 if (DataDictionary.TryGetValue(firstLetter, out var existingList))
                 {
                     // Dont need to recreate the list, just add the element in the correct spot
-                    existingList.Add(individualObject);
+                    existingList.Add(manufacturer);
                 }
                 else
                 {
                     // Create a new list in the dictionary of objects
-                    DataDictionary.Add(firstLetter, new List<BaseData>(1) {individualObject});
+                    DataDictionary.Add(firstLetter, new List<BaseData>(1) {manufacturer});
                 }
             }
 

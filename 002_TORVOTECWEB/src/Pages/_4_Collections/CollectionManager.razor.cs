@@ -118,8 +118,8 @@ public partial class CollectionManager : ComponentBase
     {
         // Searching only rewrites the query string; the new SearchFilter comes back as a parameter
         // and OnParametersSetAsync applies the filter.
-        string s = NavigationManager.GetUriWithQueryParameter("SearchFilter", searchValue);
-        NavigationManager.NavigateTo(s, replace: false, forceLoad: false);
+        string url = NavigationManager.GetUriWithQueryParameter("SearchFilter", searchValue);
+        NavigationManager.NavigateTo(url, replace: false, forceLoad: false);
 
         await Task.CompletedTask;
     }
@@ -169,12 +169,12 @@ public partial class CollectionManager : ComponentBase
         var machinePakData = await EquipmentUtils.GetMachinePakDatas(allPaks);
 
         // Calculate new paks to sync
-        var machinePakDataConverted = RalbevelClientLocalPaks?.MachineDataArray ?? Array.Empty<FRalbevelDireqMachinePakCPP>();
+        var localPaks = RalbevelClientLocalPaks?.MachineDataArray ?? Array.Empty<FRalbevelDireqMachinePakCPP>();
         // A pak counts as new unless the desktop inventory already holds the same id with the same
         // hash, so a changed hash resends an installed pak. With 5 paks in the library and 3 of
         // them matching, 2 are sent.
         var getEquipmentPak = machinePakData
-            .Where(x => !machinePakDataConverted.Any(y =>y.MachinePakId == x.MachinePakId && y.MachinePakHash == x.MachinePakHash))
+            .Where(x => !localPaks.Any(y =>y.MachinePakId == x.MachinePakId && y.MachinePakHash == x.MachinePakHash))
             .Select(x => new GetEquipmentPak { MachinePakId = x.MachinePakId, MachinePakHash = x.MachinePakHash })
             .ToArray();
 
